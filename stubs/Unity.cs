@@ -11,6 +11,8 @@ namespace UnityEngine
     {
         public virtual string name { get; set; }
 
+        public override string ToString() => $"{name} ({GetType()})";
+
         public static implicit operator bool(Object obj) => obj is not null;
 
         public static T Instantiate<T>(T original, Transform parent) where T : Object
