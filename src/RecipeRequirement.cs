@@ -116,7 +116,7 @@ namespace MultiCraft
             string name = req.m_resItem.m_itemData.m_shared.m_name;
             CurrentRecipeInformation.instance.name = InventoryGui.instance.m_recipeName.text;
 
-            if (!CurrentRecipeInformation.instance.IsRecipeReady && req.m_amount != 0)
+            if (!CurrentRecipeInformation.instance.IsRecipeReady && req.GetAmount(quality) != 0)
                 CurrentRecipeInformation.instance?.AddRequirement(name, req.GetAmount(quality));
 
             UpdateRequirementLabels(elementRoot, req, quality);

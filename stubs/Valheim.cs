@@ -29,8 +29,10 @@ public class Piece
     {
         public ItemDrop m_resItem;
         public int m_amount = 1;
+        public int m_amountPerLevel = 1;
 
-        public int GetAmount(int qualityLevel) => m_amount;
+        // What crafting (quality 1) or upgrading to a quality takes.
+        public int GetAmount(int qualityLevel) => qualityLevel <= 1 ? m_amount : (qualityLevel - 1) * m_amountPerLevel;
     }
 }
 
@@ -167,7 +169,7 @@ public class InventoryGui : MonoBehaviour
         }
         m_recipeName.text = m_selectedRecipe.m_item.m_itemData.m_shared.m_name;
         for (int i = 0; i < m_selectedRecipe.m_resources.Length; i++)
-            SetupRequirement(m_recipeRequirementList[i].transform, m_selectedRecipe.m_resources[i], Player.m_localPlayer, true, 1);
+            SetupRequirement(m_recipeRequirementList[i].transform, m_selectedRecipe.m_resources[i], Player.m_localPlayer, true, InCraftTab() ? 1 : 2);
         m_craftButton.interactable = HaveRequirements();
     }
 

@@ -81,6 +81,11 @@ namespace MultiCraft
             using Host host = Start(multiCraftConfig: Capped);
             Assert.StartsWith("amount 3 |", Play(host, "give Wood 20", "give Stone 6", "give Iron 10", "show", "recipe Sword Wood 4 Stone 2 Resin 0 Iron 1", "plus ctrl"));
             Assert.StartsWith("amount 99 |", Play(host, "recipe Torch Resin 0", "plus ctrl"));
+            // Upgrading to quality 2 takes no Stone.
+            host.Run("hide");
+            host.Run("recipe Shield Wood 2 Stone 1");
+            host.gui.m_selectedRecipe.m_resources[1].m_amountPerLevel = 0;
+            Assert.StartsWith("amount 2 |", Play(host, "tab upgrade", "show", "tab craft", "plus"));
         }
 
         [Fact]
