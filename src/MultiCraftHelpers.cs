@@ -31,7 +31,7 @@ namespace MultiCraft
             Debug.Log("Found bepInExManager: " + bepInExManager);
             foreach (BaseUnityPlugin plugin in bepInExManager.GetComponentsInChildren<BaseUnityPlugin>())
             {                
-                if (plugin.Info.Metadata.GUID == "aedenthorn.CraftFromContainers")
+                if (plugin.Info.Metadata.GUID == CraftFromContainersGUID)
                 {
                     return CraftFromContainers.BepInExPlugin.modEnabled.Value;
                 }
