@@ -48,8 +48,7 @@ namespace MultiCraft
             if (CraftFromContainersRunning)
                 otherItems = GetItemsInCloseContainers(itemName);
 
-            int result = player.GetInventory().CountItems(itemName) + otherItems;
-            return result;
+            return player.GetInventory().CountItems(itemName) + otherItems;
         }
 
         public static int GetItemsInCloseContainers(string itemName)
