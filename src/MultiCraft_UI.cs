@@ -209,15 +209,15 @@ namespace MultiCraft
             }
         }
 
-        RectTransform CreateMultiCraftButton(InventoryGui __instance, string name, string text)
+        RectTransform CreateMultiCraftButton(InventoryGui instance, string name, string text)
         {
             Debug.Log("Start of CreateButton: " + name);
 
-            RectTransform alreadyUsed = (RectTransform)__instance.transform.parent.Find(name);
+            RectTransform alreadyUsed = (RectTransform)instance.transform.parent.Find(name);
             if (alreadyUsed != null)
                 return alreadyUsed;
 
-            Transform template = __instance.m_craftButton.transform;
+            Transform template = instance.m_craftButton.transform;
 
             //copy them to the same place as the main button, in the same parent
             Transform newButton = GameObject.Instantiate(template, template.transform.parent);
